@@ -383,7 +383,7 @@ public class GameplayManager : ManagerBase, ISaveable
 	}
 
 	/// <summary>
-	/// Idle means a living friendly entity whose resource type is None; the first match in list
+	/// Idle means a living friendly entity whose resource type is Nothing; the first match in list
 	/// order wins, else null.
 	/// </summary>
 	Entity TryFindingIdleVillager()
@@ -397,7 +397,7 @@ public class GameplayManager : ManagerBase, ISaveable
 
 			if (entity.IsValidAndAlive()) 
 			{
-				if (entity.Has<CharacterResourceComponent>() && entity.Get<CharacterResourceComponent> ().ResourceType == ResourceType.None) 
+				if (entity.Has<CharacterResourceComponent>() && entity.Get<CharacterResourceComponent> ().ResourceType == ResourceType.Nothing) 
 				{
 					foundEntity = entity;
 					break;

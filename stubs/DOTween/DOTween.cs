@@ -207,3 +207,19 @@ namespace DG.Tweening
         }
     }
 }
+
+namespace DG.Tweening
+{
+    public static class TweenExtensions
+    {
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (complete && !t.killed)
+            {
+                t.Apply(1f);
+                t.Complete();
+            }
+            t.killed = true;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Marks the barracks building.
+/// </summary>
+public class BuildingBarracksComponent : EntityComponentBase
+{
+    public BuildingBarracksComponent() { }
+}

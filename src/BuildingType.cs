@@ -1,0 +1,14 @@
+/// <summary>
+/// A building's kind, parsed from the SubType column.
+/// </summary>
+public enum BuildingType
+{
+    EmptySite,
+    TownCenter,
+    BaseTurret,
+    ResourceSite,
+    House,
+    Barracks,
+    SpawnPoint,
+    FinalShip
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Zen is the peaceful mode.
+/// </summary>
+public enum GameMode
+{
+    FixedDays,
+    Infinite,
+    Zen
+}

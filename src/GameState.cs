@@ -1,0 +1,6 @@
+public enum GameState
+{
+    MainMenu,
+    GameStarted,
+    GameEnded
+}

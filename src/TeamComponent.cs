@@ -1,0 +1,7 @@
+/// <summary>
+/// Marks an entity that belongs to a team.
+/// </summary>
+public class TeamComponent : EntityComponentBase
+{
+    public TeamComponent() { }
+}
