@@ -32,6 +32,19 @@ public class ScreenControllerBase : GameComponentBase
         });
     }
 
+    protected void AddToggleHandler(string toggleName, Action handler)
+    {
+        Utils.FindGameObject(View, toggleName).GetComponent<Toggle>().onValueChanged.AddListener(isOn => handler());
+    }
+
+    /// <summary>
+    /// Shows a setting on its toggle without running the toggle's handler.
+    /// </summary>
+    protected void SetToggle(string toggleName, bool isOn)
+    {
+        Utils.FindGameObject(View, toggleName).GetComponent<Toggle>().SetIsOnWithoutNotify(isOn);
+    }
+
     protected void RegisterTextBox(string name)
     {
         textBoxes[name] = Utils.FindGameObject(View, name).GetComponent<Text>();

@@ -72,15 +72,12 @@ public class TutorialManager : ManagerBase, ISaveable {
             case TutorialState.Villager:        tutorialTime = 2; break;
             case TutorialState.MoveWarrior:     tutorialTime = 2; break;
             case TutorialState.ToggleView:
-                // This recursive switch sets tutorialTime to 1, but execution then falls back here
-                // and overwrites it with 2. The state stays Ended, yet it waits 2 seconds instead
-                // of 1.
-                if (!DebugEngine.Instance.showToggleViewButtonOnNonMobilePlatform && Utils.IsNonMobilePlatform()) SwitchState(TutorialState.Ended);
+                // Without a view button the view steps are skipped; Ended keeps its own timer.
+                if (!DebugEngine.Instance.showToggleViewButtonOnNonMobilePlatform && Utils.IsNonMobilePlatform()) { SwitchState(TutorialState.Ended); break; }
                 tutorialTime = 2;
                 break;
             case TutorialState.ToggleViewBack:
-                // The same fall-back happens here: Ended ends up with tutorialTime 4 instead of 1.
-                if (!DebugEngine.Instance.showToggleViewButtonOnNonMobilePlatform && Utils.IsNonMobilePlatform()) SwitchState(TutorialState.Ended);
+                if (!DebugEngine.Instance.showToggleViewButtonOnNonMobilePlatform && Utils.IsNonMobilePlatform()) { SwitchState(TutorialState.Ended); break; }
                 tutorialTime = 4;
                 break;
             case TutorialState.Warrior:         tutorialTime = 3; break;
