@@ -83,7 +83,7 @@ public class Context : MonoBehaviour
 
     private void InitializeManagers()
     {
-        isPaused = false;
+        SetPaused(false);
         foreach (ManagerBase manager in managers)
         {
             manager.Initialize();
@@ -96,7 +96,7 @@ public class Context : MonoBehaviour
         switch (eventId)
         {
             case EventId.GamePaused:
-                isPaused = args.BoolValue;
+                SetPaused(args.BoolValue);
                 break;
             case EventId.ExitToHomeRequested:
                 // Every entity goes, then the managers start over, which brings the start menu back.
@@ -107,6 +107,15 @@ public class Context : MonoBehaviour
                 InitializeManagers();
                 break;
         }
+    }
+
+    /// <summary>
+    /// A paused game stops its clock, so nothing in the world moves.
+    /// </summary>
+    private void SetPaused(bool paused)
+    {
+        isPaused = paused;
+        Time.timeScale = paused ? 0f : 1f;
     }
 
     public bool IsGameActive

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -39,6 +41,32 @@ public sealed class Play : IDisposable
         {
             Host.Execute(command);
         }
+    }
+
+    /// <summary>A new game in fixed-days mode, from the start menu.</summary>
+    public void NewGame()
+    {
+        Run("click Start");
+        if (Player.Find("YesNewGame") != null) Run("click YesNewGame");
+        Run("click FixedDays", "wait 0.5");
+    }
+
+    /// <summary>The living entities of that uid.</summary>
+    public List<Entity> Entities(string uid)
+    {
+        return Enum.GetValues(typeof(TeamID)).Cast<TeamID>()
+            .SelectMany(t => Context.Me.TeamManager.GetTeam(t).EntityList)
+            .Where(e => e.TypeId == uid && e.IsValidAndAlive()).ToList();
+    }
+
+    public Entity Spawn(string uid, float x, float z, TeamID team)
+    {
+        return Context.Me.SpawnManager.SpawnCharacter(uid, new Vector3(x, 0, z), team);
+    }
+
+    public void Tap(Entity entity)
+    {
+        Host.Tap(entity.Position.x, entity.Position.z);
     }
 
     public void Dispose()
