@@ -12,6 +12,10 @@ public class EnemyWaveManager : ManagerBase, ISaveable {
     private const int SECONDS_TO_DECREASE_EVERY_WAVE = 1;
     private const int NUM_SECONDS_TILL_NEXT_SPAWN_POINT = 60;
     private const int NUM_SPAWN_POINTS = 4;
+    /// <summary>
+    /// Radius of the circle waves come from, the same as the 35 of DoUpdate.
+    /// </summary>
+    private const int WAVE_RADIUS = 35;
 
     [SerializeField] private bool isWaveManagerActive;
     [SerializeField] private int secondsBeforeNextWaveStart;
@@ -101,7 +105,17 @@ public class EnemyWaveManager : ManagerBase, ISaveable {
         isWaveManagerActive = false;
     }
 
+    /// <summary>
+    /// Each new spawn point takes the next of NUM_SPAWN_POINTS places spread evenly on the wave
+    /// circle.
+    /// </summary>
     private void CreateNextEnemySpawnPoint() {
+        if (numSpawnPointsCreated >= NUM_SPAWN_POINTS) return;
+
+        float angle = numSpawnPointsCreated * 2 * Mathf.PI / NUM_SPAWN_POINTS;
+        Vector3 pos = new Vector3(WAVE_RADIUS * Mathf.Cos(angle), 0, WAVE_RADIUS * Mathf.Sin(angle));
+        enemySpawnPoints.Add(Context.Me.SpawnManager.SpawnBuilding("bldEnemySpawnPoint", pos, 0, false, TeamID.Enemy));
+        numSpawnPointsCreated++;
     }
 
     private void SpawnPointDestroyed(Entity entity) {
@@ -123,8 +137,9 @@ public class EnemyWaveManager : ManagerBase, ISaveable {
     }
 
     public Entity GetSpawnPoint() {
-        // Random.Range with int arguments excludes the upper bound. With an empty list this
-        // indexes out of range.
+        // Random.Range with int arguments excludes the upper bound. The first spawn point is made
+        // when the game starts; once all are destroyed the list is empty and this indexes out of
+        // range.
         int index = Random.Range(0, enemySpawnPoints.Count);
         return enemySpawnPoints[index];
     }

@@ -81,10 +81,13 @@ public static class EntityUtils
     #endregion
 
     #region Targets
+    /// <summary>
+    /// A target that has joined the entity's own team, as a captured creep does, is no longer valid.
+    /// </summary>
     public static bool GetValidTarget(Entity e, ref Entity target)
     {
         target = e.Has<TargetComponent>() ? e.Get<TargetComponent>().Target : null;
-        return IsValidAndAlive(target);
+        return IsValidAndAlive(target) && target.TeamId != e.TeamId;
     }
 
     public static bool IsTargetValid(Entity e)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -20,6 +21,12 @@ public sealed class Play : IDisposable
         DataPath = dataPath ?? Directory.CreateTempSubdirectory("game-test").FullName;
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
         Console.SetOut(output);
+        // A new run of the program: no signed-in player and no store from an earlier run.
+        typeof(GameCenterManager).GetProperty("Player").SetValue(null, null);
+        foreach (string store in new[] { "m_StoreController", "m_StoreExtensionProvider" })
+        {
+            typeof(PurchaserIAP).GetField(store, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
         Host = new GameHost(platform);
         Host.Wait(GameHost.FRAME_TIME);
     }
