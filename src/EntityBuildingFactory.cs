@@ -82,6 +82,6 @@ public class EntityBuildingFactory : EntityFactory
 		entity.Get<ViewComponent>().SetView(vo);
 		entity.Get<HealthComponent>().SetAllHealth(vo.Health);
 
-        Context.Me.EventManager.SendEvent(EventId.PlaySFX, entity.AudioSource != null, vo.SpawnSound);
+        Context.Me.EventManager.SendEvent(EventId.PlaySFX, entity.AudioSource, vo.SpawnSound);
     }
 }

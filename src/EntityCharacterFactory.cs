@@ -153,6 +153,6 @@ public class EntityCharacterFactory : EntityFactory
 
         entity.Get<TargetComponent>().VisionRange = vo.TargetVisionRange;
 
-		Context.Me.EventManager.SendEvent(EventId.PlaySFX, entity.AudioSource != null, vo.SpawnSound);
+		Context.Me.EventManager.SendEvent(EventId.PlaySFX, entity.AudioSource, vo.SpawnSound);
     }
 }

@@ -92,8 +92,14 @@ public class FXManager : ManagerBase, IPrefsSaveable
         SFXEngine.Instance.PlaySFX(entity.AudioSource, sfxId);
     }
 
+    /// <summary>
+    /// Plays at the entity's child named by the locator, or at the entity when it has none.
+    /// </summary>
     void PlayVFX(string vfxId, string locatorId, Entity entity)
     {
+        GameObject locator = Utils.FindGameObject(entity.GO, locatorId);
+        Transform at = locator != null ? locator.transform : entity.GO.transform;
+        Utils.PlayVFX(vfxId, at.position, at.rotation);
     }
 
     public void LoadPrefs()
