@@ -27,10 +27,10 @@ public class ResourceManager : ManagerBase, ISaveable
         switch (eventId)
         {
             case EventId.GameStarted:
-                // A loaded game already has its stock.
+                // A loaded game already has its stock; a new one adds the level's starting stock
+                // to what was bought in the menu.
                 if (!args.BoolValue)
                 {
-                    Initialize();
                     AddCost(Context.Me.LevelManager.LevelVO.StartingCostId);
                 }
                 break;

@@ -44,6 +44,7 @@ public class ScreenStartMenuController : ScreenControllerBase
 
 		AddButtonHandler("SupportButton", OnSupportButtonClicked);
 		AddButtonHandler("HeroesButton", OnHeroesButtonClicked);
+		AddButtonHandler("UnlockFullVersion", OnUnlockFullVersionIAPClicked);
 
 		// Text boxes
 		RegisterTextBox("DebugText");
@@ -117,6 +118,8 @@ public class ScreenStartMenuController : ScreenControllerBase
 
 	private void SetUnlockFullVersionIAPButtonState(string text, bool enabled)
 	{
+		SetButtonText("UnlockFullVersion", text, false);
+		GetButtonGO("UnlockFullVersion").GetComponent<Button>().interactable = enabled;
 	}
 
 	private void OnSupportButtonClicked()
@@ -139,6 +142,7 @@ public class ScreenStartMenuController : ScreenControllerBase
 
 	private void OnQuitGameClicked()
 	{
+		Application.Quit();
 	}
 	
 	private void OnRateGameClicked()

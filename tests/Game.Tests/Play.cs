@@ -27,6 +27,7 @@ public sealed class Play : IDisposable
         {
             typeof(PurchaserIAP).GetField(store, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
+        UnityEngine.Purchasing.UnityPurchasing.ApprovePurchases = false;
         Host = new GameHost(platform);
         Host.Wait(GameHost.FRAME_TIME);
     }

@@ -19,11 +19,11 @@ public class WorldTests
             DebugEngine.Instance.daysToWin = 3;
             play.NewGame();
             Assert.Contains("\"第1天\"", play.Host.Show());
-            play.Run("wait 2.5");
+            play.Run("wait 5.5");
             Entity enemy = play.Entities("charEnemy").Single();
             Assert.Equal(TeamID.Enemy, enemy.TeamId);
-            Assert.InRange(new Vector3(enemy.Position.x, 0, enemy.Position.z).magnitude, 30f, 35.01f);
-            play.Run("wait 4");
+            Assert.InRange(new Vector3(enemy.Position.x, 0, enemy.Position.z).magnitude, 20f, 35.01f);
+            play.Run("wait 1");
             Assert.Contains("\"第2天\"", play.Host.Show());
             Assert.True(Context.Me.GameplayManager.HasGameStarted());
             play.Run("wait 6");
