@@ -3,8 +3,5 @@
 /// </summary>
 public enum ProfessionType
 {
-    Nothing,
-    Farmer,
-    Woodcutter,
-    Miner
+    Nothing
 }

@@ -145,9 +145,12 @@ public class GameHost
         return status;
     }
 
+    /// <summary>The application goes to the background (losing focus, then paused) or comes back.</summary>
     public void Pause(bool pause)
     {
+        if (pause) Player.Focus(false);
         Player.Pause(pause);
+        if (!pause) Player.Focus(true);
         paused = pause;
     }
 

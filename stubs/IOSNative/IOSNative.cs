@@ -141,8 +141,6 @@ public class ISN_GameSaves : Singleton<ISN_GameSaves>
 
 public enum GK_TimeSpan
 {
-    TODAY,
-    WEEK,
     ALL_TIME
 }
 

@@ -46,11 +46,6 @@ namespace UnityEngine
             }
         }
 
-        public static float Distance(Vector3 a, Vector3 b)
-        {
-            return (a - b).magnitude;
-        }
-
         public static float Dot(Vector3 a, Vector3 b)
         {
             return a.x * b.x + a.y * b.y + a.z * b.z;
@@ -189,13 +184,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random rng = new System.Random();
-
-        /// <summary>Restarts the generator, so a run can be repeated.</summary>
-        public static void InitState(int seed)
-        {
-            rng = new System.Random(seed);
-        }
+        static readonly System.Random rng = new System.Random();
 
         public static float value { get { return (float)rng.NextDouble(); } }
 

@@ -204,11 +204,6 @@ namespace UnityEngine
             return children[index];
         }
 
-        public Transform Find(string childName)
-        {
-            return children.FirstOrDefault(c => c.gameObject.name == childName);
-        }
-
         public void LookAt(Vector3 worldPosition)
         {
             Vector3 dir = worldPosition - position;
