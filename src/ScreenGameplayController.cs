@@ -14,6 +14,8 @@ public class ScreenGameplayController : ScreenControllerBase
     private GameObject buildMenuGo;
     private GameObject pausePopupGo;
     private GameObject gameOverPopupGo;
+    private GameObject tutorialTextGo;
+    private GameObject populationLimitGo;
     private Entity selectedSite;
     private Entity hireableTarget;
 
@@ -54,14 +56,16 @@ public class ScreenGameplayController : ScreenControllerBase
         buildMenuGo = RegisterGameObject("BuildMenu");
         pausePopupGo = RegisterGameObject("PausePopup");
         gameOverPopupGo = RegisterGameObject("GameOverPopup");
+        tutorialTextGo = RegisterGameObject("TutorialText");
+        populationLimitGo = RegisterGameObject("PopulationLimitText");
 
         ShowButton("ViewToggle", Utils.IsMobilePlatform() || DebugEngine.Instance.showToggleViewButtonOnNonMobilePlatform);
         ShowButton("Hire", false);
         buildMenuGo.SetActive(false);
         pausePopupGo.SetActive(false);
         gameOverPopupGo.SetActive(false);
-        RegisterGameObject("TutorialText").SetActive(false);
-        RegisterGameObject("PopulationLimitText").SetActive(false);
+        tutorialTextGo.SetActive(false);
+        populationLimitGo.SetActive(false);
         RefreshPopulation();
         RefreshResources();
         SetText("DayText", "");
@@ -93,18 +97,18 @@ public class ScreenGameplayController : ScreenControllerBase
         switch (eventId)
         {
             case EventId.ShowTutorialText:
-                RegisterGameObject("TutorialText").SetActive(args.BoolValue);
+                tutorialTextGo.SetActive(args.BoolValue);
                 if (args.BoolValue)
                 {
                     SetText("TutorialText", args.StringValue);
                 }
                 break;
             case EventId.PopulationValueChanged:
-                RegisterGameObject("PopulationLimitText").SetActive(false);
+                populationLimitGo.SetActive(false);
                 RefreshPopulation();
                 break;
             case EventId.PopulationLimitReached:
-                RegisterGameObject("PopulationLimitText").SetActive(true);
+                populationLimitGo.SetActive(true);
                 SetText("PopulationLimitText", "人口已满，建造房屋");
                 break;
             case EventId.DaysSurvivedChanged:
