@@ -7,22 +7,23 @@ public class LevelManager : ManagerBase
 {
     private const string LEVEL_ID = "lvlVillage";
 
+    private GameObject levelGO;
+
     public LevelManager() { }
 
     public LevelVO LevelVO { get; private set; }
-    public GameObject LevelGO { get; private set; }
     public GameObject CreepSpawnRoot { get; private set; }
 
     public override void Initialize()
     {
-        if (LevelGO != null)
+        if (levelGO != null)
         {
             return;
         }
 
         LevelVO = BaseVO.GetVO<LevelVO>(LEVEL_ID);
-        LevelGO = GameObject.Instantiate(Context.Me.AssetManager.GetPrefab("Prefabs/Levels/", LevelVO.Prefab));
-        LevelGO.transform.parent = SceneObjectContainer.Instance.LevelRoot.transform;
-        CreepSpawnRoot = Utils.FindGameObject(LevelGO, "CreepSpawnRoot");
+        levelGO = GameObject.Instantiate(Context.Me.AssetManager.GetPrefab("Prefabs/Levels/", LevelVO.Prefab));
+        levelGO.transform.parent = SceneObjectContainer.Instance.LevelRoot.transform;
+        CreepSpawnRoot = Utils.FindGameObject(levelGO, "CreepSpawnRoot");
     }
 }
