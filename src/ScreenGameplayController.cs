@@ -82,11 +82,14 @@ public class ScreenGameplayController : ScreenControllerBase
         ObserveEvent(EventId.ShowTutorialText);
         ObserveEvent(EventId.PopulationValueChanged);
         ObserveEvent(EventId.PopulationLimitReached);
+        ObserveEvent(EventId.GameStarted);
         ObserveEvent(EventId.DaysSurvivedChanged);
         ObserveEvent(EventId.NextWaveSecondsChanged);
         ObserveEvent(EventId.ResourcesChanged);
         ObserveEvent(EventId.SelectedEntitySet);
         ObserveEvent(EventId.HireableTargetChanged);
+        ObserveEvent(EventId.EntityHired);
+        ObserveEvent(EventId.EntityCaptured);
         ObserveEvent(EventId.UIPausePopupToggled);
         ObserveEvent(EventId.GamePaused);
         ObserveEvent(EventId.GameOver);
@@ -111,8 +114,9 @@ public class ScreenGameplayController : ScreenControllerBase
                 populationLimitGo.SetActive(true);
                 SetText("PopulationLimitText", "人口已满，建造房屋");
                 break;
+            case EventId.GameStarted:
             case EventId.DaysSurvivedChanged:
-                SetText("DayText", string.Format("第{0}天", args.IntValue));
+                SetText("DayText", string.Format("第{0}天", Context.Me.GameplayManager.Days));
                 break;
             case EventId.NextWaveSecondsChanged:
                 SetText("NextWaveText", args.IntValue > 0 ? string.Format("下一波: {0}", args.IntValue) : "");
@@ -128,6 +132,14 @@ public class ScreenGameplayController : ScreenControllerBase
                 hireableTarget = args.Entity;
                 ShowButton("Hire", hireableTarget != null);
                 break;
+            case EventId.EntityHired:
+            case EventId.EntityCaptured:
+                if (args.Entity == hireableTarget)
+                {
+                    hireableTarget = null;
+                    ShowButton("Hire", false);
+                }
+                break;
             case EventId.UIPausePopupToggled:
                 if (View.activeSelf && !gameOverPopupGo.activeSelf)
                 {
@@ -139,6 +151,7 @@ public class ScreenGameplayController : ScreenControllerBase
                 break;
             case EventId.GameOver:
                 gameOverPopupGo.SetActive(true);
+                ShowButton("Pause", false);
                 SetText("GameOverText", args.BoolValue ? "胜利!" : "失败!");
                 SetText("DaysSurvivedText", string.Format("生存了{0}天", Context.Me.GameplayManager.Days));
                 break;

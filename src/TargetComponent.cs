@@ -35,6 +35,22 @@ public class TargetComponent : EntityComponentBase
         target = null;
     }
 
+    public override void RegisterEvents()
+    {
+        ObserveEvent(EventId.EntityDied);
+    }
+
+    /// <summary>
+    /// A target that dies stops being the target, so its respawn in the same object is not attacked.
+    /// </summary>
+    public override void OnEvent(EventId eventId, GameEvent args)
+    {
+        if (args.Entity == target)
+        {
+            Target = null;
+        }
+    }
+
     /// <summary>
     /// The nearest targetable hostile entity within VisionRange, or null.
     /// </summary>

@@ -86,26 +86,26 @@ namespace UnityEngine
 
 namespace UnityEngine.AI
 {
-    /// <summary>Walks its transform straight to its destination at its speed each frame.</summary>
+    /// <summary>Walks its transform straight to its destination at its speed each frame, on the flat level's ground (y = 0).</summary>
     public class NavMeshAgent : Behaviour
     {
         public float speed { get; set; } = 3.5f;
-        public bool isStopped { get; set; }
         public Vector3 destination { get; set; }
 
         internal void Tick(float dt)
         {
-            if (!enabled || isStopped) return;
+            if (!enabled) return;
             Vector3 diff = destination - transform.position;
             diff.y = 0f;
             float step = speed * dt;
             if (diff.magnitude <= step)
             {
-                transform.position = new Vector3(destination.x, transform.position.y, destination.z);
+                transform.position = new Vector3(destination.x, 0f, destination.z);
                 return;
             }
             transform.rotation = Quaternion.LookRotation(diff, Vector3.up);
-            transform.position = transform.position + diff.normalized * step;
+            Vector3 next = transform.position + diff.normalized * step;
+            transform.position = new Vector3(next.x, 0f, next.z);
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity IAP (billing): the store answers unpaid; every purchase fails unless a test's own call approves purchases.
+// Stand-in for Unity IAP (billing): the store answers unpaid on the next frame; every purchase fails unless a test's own call approves purchases.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -127,9 +127,13 @@ namespace UnityEngine.Purchasing
 
             public void InitiatePurchase(Product product)
             {
-                Console.WriteLine("[store] purchase " + product.definition.id + (ApprovePurchases ? ": approved" : ": declined"));
-                if (ApprovePurchases) listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
-                else listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+                bool approved = ApprovePurchases;
+                Player.nextFrame.Enqueue(() =>
+                {
+                    Console.WriteLine("[store] purchase " + product.definition.id + (approved ? ": approved" : ": declined"));
+                    if (approved) listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
+                    else listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+                });
             }
 
             public T GetExtension<T>() where T : IStoreExtension

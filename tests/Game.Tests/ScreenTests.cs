@@ -52,6 +52,7 @@ public class ScreenTests
             Assert.Equal(food, Context.Me.ResourceManager.Food);
             Assert.Equal(wood, Context.Me.ResourceManager.Wood);
             Assert.Contains("PopulationText (0.0, 0.0, 0.0) \"1 / 7\"", play.Host.Show());
+            Assert.Contains("DayText (0.0, 0.0, 0.0) \"第1天\"", play.Host.Show());
         }
     }
 
@@ -62,6 +63,7 @@ public class ScreenTests
         {
             play.NewGame();
             play.Run("click Villager", "click Warrior");
+            Assert.Contains("[audio] play spawnedWarrior on charWarrior", play.Output());
             Entity warrior = play.Entities("charWarrior").Single();
             Assert.True(warrior.Position.magnitude < 5f);
             Assert.Equal(150 - 20 - 30, Context.Me.ResourceManager.Food);
@@ -121,6 +123,7 @@ public class ScreenTests
             play.Run("click Hire");
             Assert.Equal(TeamID.Friendly, hunter.TeamId);
             Assert.Equal(40 - 30, Context.Me.ResourceManager.Gold);
+            Assert.DoesNotContain(" Hire (", play.Host.Show());
         }
     }
 
@@ -231,6 +234,7 @@ public class ScreenTests
             string screen = play.Host.Show();
             Assert.Contains("GameOverText (0.0, 0.0, 0.0) \"失败!\"", screen);
             Assert.Contains("DaysSurvivedText (0.0, 0.0, 0.0) \"生存了1天\"", screen);
+            Assert.DoesNotContain(" Pause (", screen);
             play.Run("click Exit", "wait 0.2");
             screen = play.Host.Show();
             Assert.Contains("Start (0.0, 0.0, 0.0) [button]", screen);

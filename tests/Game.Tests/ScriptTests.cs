@@ -54,6 +54,8 @@ public class ScriptTests
             Entity enemy = play.Entities("charEnemy").Single();
             Assert.Equal(TeamID.Enemy, enemy.TeamId);
             Assert.InRange((enemy.Position - spawnPoint.Position).magnitude, 2f, 5f);
+            play.Run("wait 0.1");
+            Assert.Equal(0f, enemy.Position.y);
         }
     }
 

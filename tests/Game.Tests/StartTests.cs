@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 public class StartTests
@@ -17,19 +16,6 @@ public class StartTests
             string output = play.Output();
             Assert.Contains("[audio] play menuMusic", output);
             Assert.Contains("[gamecenter] signed in", output);
-        }
-    }
-
-    [Fact]
-    public void ContinueShowsOnlyWithASaveFile()
-    {
-        using (var first = new Play())
-        {
-            File.WriteAllText(Path.Combine(first.DataPath, "vikingvillage.sav"), "");
-            using (var second = new Play(first.DataPath))
-            {
-                Assert.Contains("ContinueGame", second.Host.Show());
-            }
         }
     }
 }

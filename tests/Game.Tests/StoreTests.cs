@@ -14,6 +14,7 @@ public class StoreTests
             string output = play.Output();
             Assert.Contains("[store] purchase com.dralenia.vikingvillage.tip.1: declined", output);
             Assert.Contains("[store] purchase unlock.full.game: declined", output);
+            Assert.Contains("UnlockFullVersion (0.0, 0.0, 0.0) [button]", play.Host.Show());
             Assert.False(DebugEngine.Instance.IsUnlockedVersion());
             Assert.False(DebugEngine.Instance.IsIAPNonConsumableUnlocked("Player_King"));
             Assert.Equal(0, Context.Me.ResourceManager.Food);

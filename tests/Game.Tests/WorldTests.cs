@@ -70,6 +70,7 @@ public class WorldTests
             Assert.Contains("[audio] play archerArrow on prjArrow", output);
             Assert.Contains("[animator] Turret trigger Attack", output);
             Assert.False(enemy.IsValidAndAlive());
+            Assert.Null(archer.Get<TargetComponent>().Target);
 
             int population = Context.Me.PopulationManager.Population;
             archer.Get<HealthComponent>().TakeDamage(1000, null);
