@@ -52,10 +52,9 @@ public class AIBrainManager : ManagerBase {
 
         List<GameComponentBase> list = brain.GetComponents();
         for (int i = 0; i < list.Count; i++) {
-            // This assumes every component is an AIActionBase; any other component makes action
-            // null here.
+            // Components that are not actions are skipped.
             AIActionBase action = list[i] as AIActionBase;
-            if (action.IsInCooldown) continue;    // skip actions in cooldown
+            if (action == null || action.IsInCooldown) continue;    // skip actions in cooldown
 
             action.Evaluate(out currScore, out currScoreMultiplier);
 

@@ -156,12 +156,13 @@ public class BuildingManager : ManagerBase, ISaveable
     }
 
     /// <summary>
-    /// Rebuilds sites only while ShowBuildingSites is set; the flag itself is left unchanged here.
+    /// Clears ShowBuildingSites and rebuilds, so the placeholders are removed.
     /// </summary>
     private void HideBuildingSites()
     {
         if (ShowBuildingSites)
         {
+            ShowBuildingSites = false;
             RefreshSites();
         }
     }

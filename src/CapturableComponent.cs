@@ -95,7 +95,8 @@ public class CapturableComponent : EntityComponentBase
             }
             case EventId.TriggerZoneActionPerformed:
             {
-                HandleTriggerZoneAction(args.StringValue);
+                if (args.Entity != null && args.Entity == Entity)
+                    HandleTriggerZoneAction(args.StringValue);
                 break;
             }
             case EventId.SelectedEntitySet:
@@ -199,6 +200,10 @@ public class CapturableComponent : EntityComponentBase
                 characterType = CharacterType.Monster;
                 responseEventId = EventId.EntityCaptured;
                 break;
+            }
+            default:
+            {
+                return;
             }
         }
 

@@ -136,7 +136,7 @@ public class CreepManager : ManagerBase, ISaveable
             if (mobPoint.Entity == null && mobPoint.respawnTimer <= 0)
             {
                 SpawnMob(mobPoint);
-                break;  // Spawn only 1 mob per frame
+                if (mobPoint.Entity != null) break;  // Spawn only 1 mob per frame
             }
         }
     }
@@ -199,8 +199,11 @@ public class CreepManager : ManagerBase, ISaveable
                     entity = Context.Me.SpawnManager.SpawnCharacter(typeId, pos, teamId);
                 }
 
-                var healthComponent = entity.Get<HealthComponent>();
-                healthComponent.SetCurHealth(health);
+                if (entity != null)
+                {
+                    var healthComponent = entity.Get<HealthComponent>();
+                    healthComponent.SetCurHealth(health);
+                }
 
                 mobPoint.Entity = entity;
                 mobPoint.isBuilding = isBuilding;

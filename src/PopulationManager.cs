@@ -10,6 +10,7 @@ public class PopulationManager : ManagerBase {
 
     public int Population { get; private set; }
     public int PopulationMax { get; private set; }
+    private int populationCapacity;
 
     public PopulationManager() { }
 
@@ -23,6 +24,7 @@ public class PopulationManager : ManagerBase {
 
     public override void Destroy() {
         Population = 0;
+        populationCapacity = MIN_POPULATION;
         PopulationMax = MIN_POPULATION;
         UpdatePopulation(0);
     }
@@ -38,19 +40,16 @@ public class PopulationManager : ManagerBase {
                 if (entity.Has<BuildingComponent>()) {
                     if (entity.Get<BuildingComponent>().BuildingType == BuildingType.House) {
                         int housePopCapacity = entity.Get<BuildingComponent>().DataVO.PopulationCapacity;
-                        // Clamping happens after each change, so the sum is not kept exactly. For
-                        // example, with two houses of 30 the capacity is 50, not 60; destroying
-                        // one house then gives 20, not 30.
-                        PopulationMax -= housePopCapacity;
+                        populationCapacity -= housePopCapacity;
                         ClampPopulationMax();
                         UpdatePopulation(0);
                     }
                 } else if (entity.Has<CharacterComponent>()) {
-                    // Only friendly characters lower the population, and always by exactly 1, even
-                    // if they took more PopulationSpace when they were added.
+                    // Only friendly characters lower the population, by the PopulationSpace they
+                    // took when they were added.
                     entity = args.Entity;
                     if (entity.TeamId == TeamID.Friendly) {
-                        popDeltaValue = -1;
+                        popDeltaValue = -entity.Get<CharacterComponent>().CharacterRow.PopulationSpace;
                         UpdatePopulation(popDeltaValue);
                     }
                 }
@@ -60,7 +59,7 @@ public class PopulationManager : ManagerBase {
                 if (entity.Has<BuildingComponent>()) {
                     if (entity.Get<BuildingComponent>().BuildingType == BuildingType.House) {
                         int housePopCapacity = entity.Get<BuildingComponent>().DataVO.PopulationCapacity;
-                        PopulationMax += housePopCapacity;
+                        populationCapacity += housePopCapacity;
                         ClampPopulationMax();
                         UpdatePopulation(0);
                     }
@@ -80,7 +79,7 @@ public class PopulationManager : ManagerBase {
     /// Clamp PopulationMax between MIN_POPULATION and MAX_GAME_POPULATION
     /// </summary>
     private void ClampPopulationMax() {
-        PopulationMax = Mathf.Clamp(PopulationMax, MIN_POPULATION, MAX_GAME_POPULATION);
+        PopulationMax = Mathf.Clamp(populationCapacity, MIN_POPULATION, MAX_GAME_POPULATION);
     }
 
     /// <summary>

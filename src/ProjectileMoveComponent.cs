@@ -42,9 +42,9 @@ public class ProjectileMoveComponent : EntityComponentBase
         {
             travelTime -= dt;
 
-            // Hit happens when the flight time runs out or within about 0.45 units of the target
-            // (0.2 squared distance), whichever comes first.
-            if (travelTime <= 0.0f || (Target.Position - Entity.Position).sqrMagnitude <= 0.2f)
+            // Hit happens when the flight time runs out or within about 0.45 units of the point it
+            // homes on (0.2 squared distance), whichever comes first.
+            if (travelTime <= 0.0f || (Target.Position + Vector3.up - Entity.Position).sqrMagnitude <= 0.2f)
             {
                 IsMoving = false;
 

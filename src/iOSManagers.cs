@@ -164,6 +164,7 @@ public class iOSManagers
 
 		try
 		{
+			GameCenterManager.OnAuthFinished -= OnAuthFinished;
 			GameCenterManager.OnAuthFinished += OnAuthFinished;
 			GameCenterManager.Init();
 		}
@@ -389,6 +390,7 @@ public class iOSManagers
 		//This should be done after ISN_GameSaves.FetchSavedGames completed
 		//And you should load save data for each game save you want to use.
 		//Not that data is store localy after first load.
+		save.ActionDataLoaded -= HandleActionDataLoaded;
 		save.ActionDataLoaded += HandleActionDataLoaded;
 		// Results arrive in HandleActionDataLoaded, which forwards the bytes and save id as a
 		// GameLoadedFromiCloud event.

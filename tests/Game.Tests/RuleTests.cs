@@ -79,6 +79,8 @@ public class RuleTests
             Context.Me.EventManager.SendEvent(EventId.EntityHireRequested, second);
             Assert.Equal(TeamID.FriendlyNeutral, second.TeamId);
             Assert.Equal(10, Context.Me.ResourceManager.Gold);
+            Context.Me.EventManager.SendEvent(EventId.TriggerZoneActionPerformed, hunter, "bountyHunter");
+            Assert.Equal(TeamID.FriendlyNeutral, second.TeamId);
         }
     }
 }

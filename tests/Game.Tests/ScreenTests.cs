@@ -74,6 +74,10 @@ public class ScreenTests
             Assert.Empty(play.Entities("charArcherWoman"));
             Assert.Equal(100, Context.Me.ResourceManager.Food);
             Assert.Contains("PopulationLimitText (0.0, 0.0, 0.0) \"人口已满，建造房屋\"", play.Host.Show());
+
+            Entity[] houses = Enumerable.Range(0, 11).Select(i => Context.Me.SpawnManager.SpawnBuilding("bldHouse", new Vector3(i, 0, 30), 0, false)).ToArray();
+            houses[0].Get<HealthComponent>().Die();
+            Assert.Contains("\"2 / 50\"", play.Host.Show());
         }
     }
 
@@ -94,6 +98,8 @@ public class ScreenTests
             Assert.Equal(cell, play.Entities("bldLumberMill").Single().Position);
             Assert.Equal(150 - 20, Context.Me.ResourceManager.Food);
             Assert.Equal(150 - 10, Context.Me.ResourceManager.Wood);
+            Assert.Empty(play.Entities("bldBuildingSite"));
+            play.Run("click Building");
             Assert.True(play.Entities("bldBuildingSite").Count > sites);
 
             play.Tap(play.Entities("bldBuildingSite").First());
