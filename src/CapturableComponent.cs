@@ -46,10 +46,10 @@ public class CapturableComponent : EntityComponentBase
         {
             case EventId.EntityTargetSet: // upon this entity's target being set, we see if we can capture the target
             {
-                var teinfoock = (TargetSetEvent)args;
+                var targetSetEvent = (TargetSetEvent)args;
                 // Only reacts when the currently selected entity targets this one, so targeting by
                 // other units does not change the hire prompt.
-                if (!IsCaptured && teinfoock.Target != null && teinfoock.Target == Entity && teinfoock.Entity == Context.Me.SelectionManager.SelectedEntity)
+                if (!IsCaptured && targetSetEvent.Target != null && targetSetEvent.Target == Entity && targetSetEvent.Entity == Context.Me.SelectionManager.SelectedEntity)
                 {
                     CheckIfTargetCanBeHired();
                 }
@@ -61,8 +61,8 @@ public class CapturableComponent : EntityComponentBase
                 // event must pass that type with an Attacker set.
                 if (!IsCaptured && args.Entity != null && args.Entity == Entity && Entity.Get<CharacterComponent>().CharacterRow.IsCapturable)
                 {
-                    var occa = (DamageReceivedEvent)args;
-                    var newTeamId = occa.Attacker.TeamId;
+                    var damageEvent = (DamageReceivedEvent)args;
+                    var newTeamId = damageEvent.Attacker.TeamId;
                     if (newTeamId == TeamID.FriendlyNeutral) // for now, lets keep the capturable entities under the 'Friendly' team
                         newTeamId = TeamID.Friendly;
 
@@ -79,16 +79,16 @@ public class CapturableComponent : EntityComponentBase
                 if (!IsCaptured && args.Entity != null && args.Entity == Entity)
                 {
                     var characterComponent = Entity.Get<CharacterComponent>();
-                    var characterTypeName = characterComponent.CharacterRow.HireCostId; // this is what generates the CostVO
+                    var hireCostId = characterComponent.CharacterRow.HireCostId; // this is what generates the CostVO
                     // Affordability is checked before capture, but the cost is only consumed after
                     // the EntityHired event is sent; listeners that read resources will still see
                     // the pre-hire amounts.
-                    if (characterComponent.CharacterRow.IsHireable && Context.Me.ResourceManager.IsCostAffordable(characterTypeName))
+                    if (characterComponent.CharacterRow.IsHireable && Context.Me.ResourceManager.IsCostAffordable(hireCostId))
                     {
                         // capture the target
                         CaptureEntity(TeamID.Friendly, true);
                         Context.Me.EventManager.SendEvent(EventId.EntityHired, Entity);
-                        Context.Me.ResourceManager.TryConsumingCost(characterTypeName, Entity);
+                        Context.Me.ResourceManager.TryConsumingCost(hireCostId, Entity);
                     }
                 }
                 break;
@@ -182,8 +182,7 @@ public class CapturableComponent : EntityComponentBase
             return;
         }
 
-        // characterLimit and characterType are set but not read below.
-        int characterLimit = 0;
+        // characterType is set but not read below.
         var characterType = CharacterType.Nothing;
         EventId responseEventId = EventId.Nothing;
 
