@@ -118,8 +118,7 @@ public class FXManager : ManagerBase, IPrefsSaveable
 
     public void SavePrefs()
     {
-        string key = null;
-        key = Utils.GetPrefTag("pref_music_on");
+        string key = Utils.GetPrefTag("pref_music_on");
         ES2.Save(IsMusicOn, key);
 
         key = Utils.GetPrefTag("pref_sfx_on");

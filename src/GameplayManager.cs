@@ -578,11 +578,8 @@ public class GameplayManager : ManagerBase, ISaveable
 	/// </summary>
 	public void Load (ES2Reader reader)
 	{
-		int gameMode = reader.Read<int> ();
-		this.gameMode = (GameMode)gameMode;
-
-		int gameDifficulty = reader.Read<int> ();
-		this.gameDifficulty = (GameDifficulty)gameDifficulty;
+		gameMode = (GameMode)reader.Read<int> ();
+		gameDifficulty = (GameDifficulty)reader.Read<int> ();
 
 		Days = reader.Read<int> ();
 		hasWarriorSpawned = reader.Read<bool> ();

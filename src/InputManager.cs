@@ -55,7 +55,7 @@ public class InputManager : ManagerBase
         }
         else
         {
-            Context.Me.EventManager.SendEvent(EventId.GroundTapped, (object)point);
+            Context.Me.EventManager.SendEvent(EventId.GroundTapped, point);
         }
     }
 }

@@ -47,7 +47,6 @@ public class PopulationManager : ManagerBase {
                 } else if (entity.Has<CharacterComponent>()) {
                     // Only friendly characters lower the population, by the PopulationSpace they
                     // took when they were added.
-                    entity = args.Entity;
                     if (entity.TeamId == TeamID.Friendly) {
                         popDeltaValue = -entity.Get<CharacterComponent>().CharacterRow.PopulationSpace;
                         UpdatePopulation(popDeltaValue);

@@ -329,8 +329,7 @@ public class TutorialManager : ManagerBase, ISaveable {
     /// had, so a loaded state may not start on its own timing.
     /// </summary>
     public void Load(ES2Reader reader) {
-        int _state = reader.Read<int>();
-        state = (TutorialState)_state;
+        state = (TutorialState)reader.Read<int>();
     }
 
     public void Save(ES2Writer writer) {

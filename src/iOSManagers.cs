@@ -141,7 +141,7 @@ public class iOSManagers
 			return;
 		try
 		{
-			Singleton<iCloudManager>.Instance.setFloat("hop_HighScore", (float)score);
+			Singleton<iCloudManager>.Instance.setFloat("hop_HighScore", score);
 		}
 		catch (Exception e)
 		{

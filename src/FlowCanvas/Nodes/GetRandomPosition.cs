@@ -49,7 +49,7 @@ namespace FlowCanvas.Nodes
             // least one sample.
             while (diff.sqrMagnitude < distanceSqr)
             {
-                newPosition = (Vector3)UnityEngine.Random.insideUnitSphere * maxDist + entity.Position;
+                newPosition = UnityEngine.Random.insideUnitSphere * maxDist + entity.Position;
 
                 diff = (newPosition - entity.Position);
             }
