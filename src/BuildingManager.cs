@@ -67,23 +67,23 @@ public class BuildingManager : ManagerBase, ISaveable
     /// Forces sites on and rebuilds them first, so a site entity exists to select even if sites
     /// were hidden.
     /// </summary>
-    public void SelectRandomVisibleEmptySite()
+    public void SelectNearestVisibleEmptySite()
     {
         ShowBuildingSites = true;
         RefreshSites();
 
         Entity entity = null;
-        if (TryGetRandomEmptySiteEntity(out entity))
+        if (TryGetNearestEmptySiteEntity(out entity))
         {
             Context.Me.EventManager.SendEvent(EventId.EntitySelected, entity);
         }
     }
 
     /// <summary>
-    /// Despite the name, picks the visible empty site nearest the grid centre, not a random one;
-    /// ties keep the first found in row-major order.
+    /// Picks the visible empty site nearest the grid centre; ties keep the first found in row-major
+    /// order.
     /// </summary>
-    public bool TryGetRandomEmptySiteEntity(out Entity entity)
+    public bool TryGetNearestEmptySiteEntity(out Entity entity)
     {
         bool status = false;
         entity = null;

@@ -162,7 +162,7 @@ public class GameplayManager : ManagerBase, ISaveable
 				if(!Context.Me.IsGameActive)
 					return;
 
-				Context.Me.BuildingManager.SelectRandomVisibleEmptySite ();
+				Context.Me.BuildingManager.SelectNearestVisibleEmptySite ();
 				break;
 			}
 
@@ -634,8 +634,8 @@ public class GameplayManager : ManagerBase, ISaveable
 	/// </summary>
 	public void Save (ES2Writer writer)
 	{
-		List<Entity> mTeamEntityList = Context.Me.TeamManager.GetTeam (TeamID.Friendly).EntityList;
-		List<Entity> eTeamEntityList = Context.Me.TeamManager.GetTeam (TeamID.Enemy).EntityList;
+		List<Entity> friendlyEntityList = Context.Me.TeamManager.GetTeam (TeamID.Friendly).EntityList;
+		List<Entity> enemyEntityList = Context.Me.TeamManager.GetTeam (TeamID.Enemy).EntityList;
 
 		writer.Write ((int)gameMode);
 		writer.Write ((int)gameDifficulty);
@@ -643,19 +643,19 @@ public class GameplayManager : ManagerBase, ISaveable
 		writer.Write (hasWarriorSpawned);
 
 		//Friendly=Player
-		writer.Write (GetCharacterCount (mTeamEntityList, EntityUtils.IsPlayer));
-		IterateThroughEntityList (mTeamEntityList, EntityUtils.IsPlayer, SaveEntity, writer);
+		writer.Write (GetCharacterCount (friendlyEntityList, EntityUtils.IsPlayer));
+		IterateThroughEntityList (friendlyEntityList, EntityUtils.IsPlayer, SaveEntity, writer);
 
 		//Friendly=Idle Worker
-		writer.Write (GetCharacterCount (mTeamEntityList, EntityUtils.IsIdleVillager));
-		IterateThroughEntityList (mTeamEntityList, EntityUtils.IsIdleVillager, SaveEntity, writer);
+		writer.Write (GetCharacterCount (friendlyEntityList, EntityUtils.IsIdleVillager));
+		IterateThroughEntityList (friendlyEntityList, EntityUtils.IsIdleVillager, SaveEntity, writer);
 
 		//Friendly=Warrior
-		writer.Write (GetCharacterCount (mTeamEntityList, EntityUtils.IsWarrior));
-		IterateThroughEntityList (mTeamEntityList, EntityUtils.IsWarrior, SaveEntity, writer);
+		writer.Write (GetCharacterCount (friendlyEntityList, EntityUtils.IsWarrior));
+		IterateThroughEntityList (friendlyEntityList, EntityUtils.IsWarrior, SaveEntity, writer);
 
 		//Enemies
-		writer.Write (GetCharacterCount (eTeamEntityList, EntityUtils.IsEnemy));
-		IterateThroughEntityList (eTeamEntityList, EntityUtils.IsEnemy, SaveEntity, writer);
+		writer.Write (GetCharacterCount (enemyEntityList, EntityUtils.IsEnemy));
+		IterateThroughEntityList (enemyEntityList, EntityUtils.IsEnemy, SaveEntity, writer);
 	}
 }

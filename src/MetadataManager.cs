@@ -34,8 +34,8 @@ public class MetadataManager
     {
         // Expects Resources/Text/<name>/<name> holding a "<name>Row" array; a missing file throws,
         // and adding a type twice throws.
-        var entityJSON = Resources.Load("Text/" + sheetName + "/" + sheetName) as TextAsset;
-        var json = new JSONObject(entityJSON.text);
+        var sheetJSON = Resources.Load("Text/" + sheetName + "/" + sheetName) as TextAsset;
+        var json = new JSONObject(sheetJSON.text);
 
         var rowsJSON = json[sheetName + "Row"];
         catalog.AddSheet(sheetName, rowsJSON);

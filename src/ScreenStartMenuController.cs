@@ -256,9 +256,9 @@ public class ScreenStartMenuController : ScreenControllerBase
 			}
 
 			StringBuilder sb = new StringBuilder();
-			foreach (string heading in debugTextList)
+			foreach (string line in debugTextList)
 			{
-				sb.AppendLine(heading);
+				sb.AppendLine(line);
 			}
 			SetText("DebugText", sb.ToString());
 		}

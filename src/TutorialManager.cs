@@ -128,8 +128,8 @@ public class TutorialManager : ManagerBase, ISaveable {
                 }
                 break;
             case EventId.EntitySelected:
-                Entity entity2 = args.Entity;
-                if (EntityUtils.IsBuilding(entity2) && EntityUtils.IsBuildingType(entity2, BuildingType.EmptySite, TeamID.Friendly) && state == TutorialState.Building) {
+                Entity selectedEntity = args.Entity;
+                if (EntityUtils.IsBuilding(selectedEntity) && EntityUtils.IsBuildingType(selectedEntity, BuildingType.EmptySite, TeamID.Friendly) && state == TutorialState.Building) {
                     ShowSiteSelector(false);
                 }
                 break;
@@ -169,7 +169,7 @@ public class TutorialManager : ManagerBase, ISaveable {
 
             Entity emptySite;
             // If no empty site exists, the selector stays wherever it was last placed.
-            if (Context.Me.BuildingManager.TryGetRandomEmptySiteEntity(out emptySite)) {
+            if (Context.Me.BuildingManager.TryGetNearestEmptySiteEntity(out emptySite)) {
                 // SelectedSiteGO is used here without a null check, unlike in ShowSiteSelector.
                 SelectedSiteGO.transform.position = emptySite.Position;
             }
