@@ -13,7 +13,7 @@ public class EnemyWaveManager : ManagerBase, ISaveable {
     private const int NUM_SECONDS_TILL_NEXT_SPAWN_POINT = 60;
     private const int NUM_SPAWN_POINTS = 4;
     /// <summary>
-    /// Radius of the circle waves come from, the same as the 35 of DoUpdate.
+    /// Radius of the circle that spawn points stand on and waves come from.
     /// </summary>
     private const int WAVE_RADIUS = 35;
 
@@ -160,7 +160,7 @@ public class EnemyWaveManager : ManagerBase, ISaveable {
 
                 if (CanSpawnEnemy()) {
                     float randomAngle = Random.Range(0, 2 * Mathf.PI);
-                    int randomDistance = Random.Range(35, 35);
+                    int randomDistance = Random.Range(WAVE_RADIUS, WAVE_RADIUS);
                     // Enemies appear on a circle of radius 35 around the origin.
                     Vector3 enemyPos = new Vector3(randomDistance * Mathf.Cos(randomAngle), 0, randomDistance * Mathf.Sin(randomAngle));
 
